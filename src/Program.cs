@@ -82,8 +82,8 @@ namespace LXC706
                 // The default configuration goes into memory first; UIRef files read later can
                 // overwrite the same addresses.
                 MemAndCfgFileInteract.Cfg2Mem((ConfigFileManager.Current as ConfigFile), CWorkEnvRef.env.GeneralRefCon.Mems);
-                // One failing file or missing directory stops the rest of these three scans but
-                // not the start-up.
+                // One failing file or missing directory stops the rest of its own scan only, not
+                // the other scans nor the start-up.
                 try
                 {
                     UICntDicRef.Dic3.UIRefs = (new ConfigFile() as DbBase);
@@ -95,10 +95,15 @@ namespace LXC706
                         tmpfile2.Open(item, bEncrypt);
                         UICntDicRef.Dic3.UIRefs.OverWriteJustCnt(tmpfile2);
                     }
-
+                }
+                catch (Exception)
+                {
+                }
+                try
+                {
                     // Files here both add UI references and load their values into memory; at exit
                     // memory is written back into them.
-                    files = System.IO.Directory.GetFiles(CCommon.GetExeDirPath() + "\\UIRef2Mem2Cfg", "*.uiref", System.IO.SearchOption.AllDirectories);
+                    string[] files = System.IO.Directory.GetFiles(CCommon.GetExeDirPath() + "\\UIRef2Mem2Cfg", "*.uiref", System.IO.SearchOption.AllDirectories);
                     foreach (string item in files)
                     {
                         tmpfile2 = new ConfigFile();
@@ -106,8 +111,13 @@ namespace LXC706
                         UICntDicRef.Dic3.UIRefs.OverWriteJustCnt(tmpfile2);
                         MemAndCfgFileInteract.Cfg2Mem(tmpfile2, CWorkEnvRef.env.GeneralRefCon.Mems);
                     }
-
-                    files = System.IO.Directory.GetFiles(CCommon.GetExeDirPath() + "\\UIRef2MemAndRef", "*.uiref", System.IO.SearchOption.AllDirectories);
+                }
+                catch (Exception)
+                {
+                }
+                try
+                {
+                    string[] files = System.IO.Directory.GetFiles(CCommon.GetExeDirPath() + "\\UIRef2MemAndRef", "*.uiref", System.IO.SearchOption.AllDirectories);
                     foreach (string item in files)
                     {
                         tmpfile2 = new ConfigFile();
@@ -204,8 +214,8 @@ namespace LXC706
                         }
                     }
 
-                    // A blank ModulePath skips the module directory; any exception in saving is
-                    // swallowed so Unregister still runs.
+                    // A blank ModulePath skips the module directory; an exception in saving ends it
+                    // and is shown, and Unregister still runs.
                     if ((ConfigFileManager.Current as ConfigFile).ModulePath.Trim() != "")
                     {
                         path = "";
@@ -229,8 +239,9 @@ namespace LXC706
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    MessageBox.Show(ex.Message, cusStrResource.GetString("Hint"), MessageBoxButtons.OK);
                 }
                 finally
                 {

@@ -71,6 +71,12 @@ public class ProgramTests
         Assert.Equal("语言=1", Read("user.dat"));
         Assert.Equal("温度=2.0:16,300\n速度=4.0:16,7", Read("UIRef2Mem2Cfg/params.uiref").Replace("\r", ""));
         Assert.Contains("温度=300", Read("Log/" + DateTime.Now.ToString("yyyyMMdd") + ".log"));
+
+        File.WriteAllText("UIRef2Mem2Cfg/params.uiref", "温度=2.0:16,42");
+        Directory.Move("UIRefs", "UIRefs.off");
+        try { Run("语言=0", f => f.Close()); }
+        finally { Directory.Move("UIRefs.off", "UIRefs"); }
+        Assert.Equal("温度=2.0:16,42", Read("UIRef2Mem2Cfg/params.uiref"));
     }
 
     [Fact]
