@@ -86,7 +86,7 @@ namespace LXC706
                 // the other scans nor the start-up.
                 try
                 {
-                    UICntDicRef.Dic3.UIRefs = (new ConfigFile() as DbBase);
+                    UICntDicRef.Dic3.UIRefs = new ConfigFile();
 
                     string[] files = System.IO.Directory.GetFiles(CCommon.GetExeDirPath() + "\\UIRefs", "*.uiref", System.IO.SearchOption.AllDirectories);
                     foreach (string item in files)
@@ -133,7 +133,7 @@ namespace LXC706
 
                 if (tmplis != null && tmplis.Count > 0)
                 {
-                    foreach (IConfigBase item in tmplis) MemAndCfgFileInteract.Cfg2Mem(item as ConfigFile, CWorkEnvRef.env.GeneralRefCon.Mems);
+                    foreach (ConfigFile item in tmplis) MemAndCfgFileInteract.Cfg2Mem(item, CWorkEnvRef.env.GeneralRefCon.Mems);
                 }
 
                 bool bEncryptUIcnt = false; bool.TryParse(appCfg["UIDicEncrypt"], out bEncryptUIcnt);
@@ -144,11 +144,11 @@ namespace LXC706
                 if (appCfg.Contains("厂家版本") && appCfg["厂家版本"] == "1")
                 {
                     UICntDicRef.Dic3.OverWrite(CCommon.GetExeDirPath() + "\\UIDicsFac", bEncryptUIcnt, false);
-                    CWorkEnvRef.env.GeneralRefCon.Mems.SetAlignmentOrBitLenValue(addr, (ulong)1);
+                    CWorkEnvRef.env.GeneralRefCon.Mems.SetAlignmentOrBitLenValue(addr, 1);
                 }
                 else
                 {
-                    CWorkEnvRef.env.GeneralRefCon.Mems.SetAlignmentOrBitLenValue(addr, (ulong)0);
+                    CWorkEnvRef.env.GeneralRefCon.Mems.SetAlignmentOrBitLenValue(addr, 0);
                 }
 
                 // Dic gets its own copy, so the deeper parsing applies to that copy and leaves
@@ -177,9 +177,9 @@ namespace LXC706
                     FRCommonClass.Frms.FrmLanChoice lc = new FRCommonClass.Frms.FrmLanChoice();
                     // The language dialog receives dispatcher messages only while it is shown and
                     // is removed again before the main form is added.
-                    msgdisp.OutPipes.Add(lc as IMsgBroadCastor);
+                    msgdisp.OutPipes.Add(lc);
                     DialogResult dlgres = lc.ShowDialog();
-                    msgdisp.OutPipes.Remove(lc as IMsgBroadCastor);
+                    msgdisp.OutPipes.Remove(lc);
                     if (dlgres == DialogResult.Cancel)
                         return;
                 }
