@@ -28,8 +28,7 @@ namespace LXC706
         static void Main()
         {
             System.Windows.Forms.MessageBoxManager.Register();
-            IApplicationContext ctx = null;
-            ctx = new XmlApplicationContext(new string[] { "Objects.xml" });
+            IApplicationContext ctx = new XmlApplicationContext(new string[] { "Objects.xml" });
             SpringIoc.Cxt2 = ctx;
             SpringIoc.Cxt = ctx;
             //创建对象，调入注入文件
@@ -218,23 +217,19 @@ namespace LXC706
                     // and is shown, and Unregister still runs.
                     if ((ConfigFileManager.Current as ConfigFile).ModulePath.Trim() != "")
                     {
-                        path = "";
                         path = CCommon.GetExeDirPath() + "\\" + (ConfigFileManager.Current as ConfigFile).ModulePath + "\\" + "UIRef2Mem2Cfg";
                         if (Directory.Exists(path))
                         {
-                            if (Directory.Exists(path))
+                            string[] files = System.IO.Directory.GetFiles(path, "*.uiref", System.IO.SearchOption.AllDirectories);
+                            foreach (string item in files)
                             {
-                                string[] files = System.IO.Directory.GetFiles(path, "*.uiref", System.IO.SearchOption.AllDirectories);
-                                foreach (string item in files)
-                                {
-                                    tmpfile2 = new ConfigFile();
-                                    // Module files are opened and saved with the UI dictionary
-                                    // encryption flag, not with bEncrypt used for the main
-                                    // directory.
-                                    tmpfile2.Open(item, bEncryptUIcnt);
-                                    MemAndCfgFileInteract.Mem2Cfg(tmpfile2, CWorkEnvRef.env.GeneralRefCon.Mems);
-                                    tmpfile2.Save(item, bEncryptUIcnt);
-                                }
+                                tmpfile2 = new ConfigFile();
+                                // Module files are opened and saved with the UI dictionary
+                                // encryption flag, not with bEncrypt used for the main
+                                // directory.
+                                tmpfile2.Open(item, bEncryptUIcnt);
+                                MemAndCfgFileInteract.Mem2Cfg(tmpfile2, CWorkEnvRef.env.GeneralRefCon.Mems);
+                                tmpfile2.Save(item, bEncryptUIcnt);
                             }
                         }
                     }
