@@ -45,7 +45,7 @@ namespace LXC706
                 // The untouched copy taken before user.dat is merged is the baseline for
                 // ExactChanges at exit, so only settings changed during the session get written
                 // back.
-                SimpleCfgFile tmpart = appCfg.MakeACopy();
+                SimpleCfgFile baseline = appCfg.MakeACopy();
                 if (!System.IO.File.Exists("user.dat"))
                 {
                     StreamWriter sw = File.CreateText("user.dat"); sw.Close();
@@ -62,17 +62,17 @@ namespace LXC706
 
                 // All three references start as one shared dictionary, so static data loaded
                 // through Dic3 is also seen through Dic2 until Dic is replaced below.
-                UICntDic tmpdic0 = new UICntDic(); UICntDicRef.Dic3 = tmpdic0; UICntDicRef.Dic2 = tmpdic0; UICntDicRef.Dic = tmpdic0;
+                UICntDic dic = new UICntDic(); UICntDicRef.Dic3 = dic; UICntDicRef.Dic2 = dic; UICntDicRef.Dic = dic;
                 UICntDicRef.Dic3.Cxt = ctx;
 
-                ConfigFile tmpfile2 = new ConfigFile();
+                ConfigFile cfgFile = new ConfigFile();
                 // A missing or unreadable default.lxc is swallowed, so start continues with an
                 // empty configuration.
-                try { tmpfile2.Open("default.lxc", false); }
+                try { cfgFile.Open("default.lxc", false); }
                 catch (Exception)
                 {
                 }
-                ConfigFileManager.Current = tmpfile2;
+                ConfigFileManager.Current = cfgFile;
                 // Two separate copies of the default configuration are taken before any memory is
                 // written, keeping the loaded state apart from Current.
                 ConfigFileManager.Backup = ConfigFileManager.Current.MakeACopy() as IConfigBase;
@@ -90,9 +90,9 @@ namespace LXC706
                     string[] files = System.IO.Directory.GetFiles(CCommon.GetExeDirPath() + "\\UIRefs", "*.uiref", System.IO.SearchOption.AllDirectories);
                     foreach (string item in files)
                     {
-                        tmpfile2 = new ConfigFile();
-                        tmpfile2.Open(item, bEncrypt);
-                        UICntDicRef.Dic3.UIRefs.OverWriteJustCnt(tmpfile2);
+                        cfgFile = new ConfigFile();
+                        cfgFile.Open(item, bEncrypt);
+                        UICntDicRef.Dic3.UIRefs.OverWriteJustCnt(cfgFile);
                     }
                 }
                 catch (Exception)
@@ -105,10 +105,10 @@ namespace LXC706
                     string[] files = System.IO.Directory.GetFiles(CCommon.GetExeDirPath() + "\\UIRef2Mem2Cfg", "*.uiref", System.IO.SearchOption.AllDirectories);
                     foreach (string item in files)
                     {
-                        tmpfile2 = new ConfigFile();
-                        tmpfile2.Open(item, bEncrypt);
-                        UICntDicRef.Dic3.UIRefs.OverWriteJustCnt(tmpfile2);
-                        MemAndCfgFileInteract.Cfg2Mem(tmpfile2, CWorkEnvRef.env.GeneralRefCon.Mems);
+                        cfgFile = new ConfigFile();
+                        cfgFile.Open(item, bEncrypt);
+                        UICntDicRef.Dic3.UIRefs.OverWriteJustCnt(cfgFile);
+                        MemAndCfgFileInteract.Cfg2Mem(cfgFile, CWorkEnvRef.env.GeneralRefCon.Mems);
                     }
                 }
                 catch (Exception)
@@ -119,20 +119,20 @@ namespace LXC706
                     string[] files = System.IO.Directory.GetFiles(CCommon.GetExeDirPath() + "\\UIRef2MemAndRef", "*.uiref", System.IO.SearchOption.AllDirectories);
                     foreach (string item in files)
                     {
-                        tmpfile2 = new ConfigFile();
-                        tmpfile2.Open(item, bEncrypt);
-                        UICntDicRef.Dic3.UIRefs.OverWriteJustCnt(tmpfile2);
-                        MemAndCfgFileInteract.Cfg2Mem(tmpfile2, CWorkEnvRef.env.GeneralRefCon.Mems);
+                        cfgFile = new ConfigFile();
+                        cfgFile.Open(item, bEncrypt);
+                        UICntDicRef.Dic3.UIRefs.OverWriteJustCnt(cfgFile);
+                        MemAndCfgFileInteract.Cfg2Mem(cfgFile, CWorkEnvRef.env.GeneralRefCon.Mems);
                     }
                 }
                 catch (Exception)
                 {
                 }
-                List<DbBase> tmplis = MemAndCfgFileInteract.GetUIRefFromDir(CCommon.GetExeDirPath() + "\\UIRef2Mem", bEncrypt);
+                List<DbBase> uiRef2MemFiles = MemAndCfgFileInteract.GetUIRefFromDir(CCommon.GetExeDirPath() + "\\UIRef2Mem", bEncrypt);
 
-                if (tmplis != null && tmplis.Count > 0)
+                if (uiRef2MemFiles != null && uiRef2MemFiles.Count > 0)
                 {
-                    foreach (ConfigFile item in tmplis) MemAndCfgFileInteract.Cfg2Mem(item, CWorkEnvRef.env.GeneralRefCon.Mems);
+                    foreach (ConfigFile item in uiRef2MemFiles) MemAndCfgFileInteract.Cfg2Mem(item, CWorkEnvRef.env.GeneralRefCon.Mems);
                 }
 
                 bool bEncryptUIcnt = false; bool.TryParse(appCfg["UIDicEncrypt"], out bEncryptUIcnt);
@@ -196,8 +196,8 @@ namespace LXC706
                 {
                     // Only the keys that differ from the start-up baseline are saved, with the
                     // encryption setting of the original file.
-                    SimpleCfgFile save=SimpleCfgFile.ExactChanges(tmpart,appCfg);
-                    save.FilePath = "user.dat"; save.BEncrypt = tmpart.BEncrypt;
+                    SimpleCfgFile save=SimpleCfgFile.ExactChanges(baseline,appCfg);
+                    save.FilePath = "user.dat"; save.BEncrypt = baseline.BEncrypt;
                     save.Flush();
 
                     string path = CCommon.GetExeDirPath() + "\\" + "UIRef2Mem2Cfg";
@@ -206,10 +206,10 @@ namespace LXC706
                         string[] files = System.IO.Directory.GetFiles(path, "*.uiref", System.IO.SearchOption.AllDirectories);
                         foreach (string item in files)
                         {
-                            tmpfile2 = new ConfigFile();
-                            tmpfile2.Open(item, bEncrypt);
-                            MemAndCfgFileInteract.Mem2Cfg(tmpfile2, CWorkEnvRef.env.GeneralRefCon.Mems);
-                            tmpfile2.Save(item, bEncrypt);
+                            cfgFile = new ConfigFile();
+                            cfgFile.Open(item, bEncrypt);
+                            MemAndCfgFileInteract.Mem2Cfg(cfgFile, CWorkEnvRef.env.GeneralRefCon.Mems);
+                            cfgFile.Save(item, bEncrypt);
                         }
                     }
 
@@ -223,13 +223,13 @@ namespace LXC706
                             string[] files = System.IO.Directory.GetFiles(path, "*.uiref", System.IO.SearchOption.AllDirectories);
                             foreach (string item in files)
                             {
-                                tmpfile2 = new ConfigFile();
+                                cfgFile = new ConfigFile();
                                 // Module files are opened and saved with the UI dictionary
                                 // encryption flag, not with bEncrypt used for the main
                                 // directory.
-                                tmpfile2.Open(item, bEncryptUIcnt);
-                                MemAndCfgFileInteract.Mem2Cfg(tmpfile2, CWorkEnvRef.env.GeneralRefCon.Mems);
-                                tmpfile2.Save(item, bEncryptUIcnt);
+                                cfgFile.Open(item, bEncryptUIcnt);
+                                MemAndCfgFileInteract.Mem2Cfg(cfgFile, CWorkEnvRef.env.GeneralRefCon.Mems);
+                                cfgFile.Save(item, bEncryptUIcnt);
                             }
                         }
                     }
